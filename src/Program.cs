@@ -63,9 +63,8 @@ namespace TestPpkg
             //current directory path
             string curDir = System.Environment.CurrentDirectory;
 
-            // GetFiles returns paths like ".\RS3\x.ppkg", so this yields "C:\work\.\RS3\x.ppkg";
-            // the leading backslash in fileName supplies the separator.
-            curDir = curDir + fileName;
+            // GetFiles returns paths like ".\RS3\x.ppkg", so this yields "C:\work\.\RS3\x.ppkg".
+            curDir = Path.Combine(curDir, fileName);
 
             using (PowerShell PowerShellInstance = PowerShell.Create())
             {
@@ -97,7 +96,7 @@ namespace TestPpkg
 
                 // ".\RS3\x.ppkg" splits into ".", "RS3", "x.ppkg", so index 2 is the bare package
                 // file name.
-                string[] fileNames = fileName.Split('\\');
+                string[] fileNames = fileName.Split(Path.DirectorySeparatorChar);
                 // Removal targets the copy in the system provisioning folder, not the package
                 // beside the tool.
                 string path = @"C:\ProgramData\microsoft\provisioning\" + fileNames[2];
@@ -128,7 +127,7 @@ namespace TestPpkg
             {
                 // The relative path resolves against the current directory, the same base Install
                 // uses.
-                string[] ppkgFiles = Directory.GetFiles(@".\RS3");
+                string[] ppkgFiles = Directory.GetFiles(Path.Combine(".", "RS3"));
                 foreach (string ppkgFile in ppkgFiles)
                 {
                     return ppkgFile;
@@ -136,7 +135,7 @@ namespace TestPpkg
             }
             else if (ReleaseID == "RS2")
             {
-                string[] ppkgFiles = Directory.GetFiles(@".\RS2");
+                string[] ppkgFiles = Directory.GetFiles(Path.Combine(".", "RS2"));
                 foreach (string ppkgFile in ppkgFiles)
                 {
                     return ppkgFile;
