@@ -82,6 +82,11 @@ namespace TestPpkg
                     }
 
                 }
+                // Non-terminating cmdlet errors land in the error stream, not the output.
+                foreach (var error in PowerShellInstance.Streams.Error)
+                {
+                    Console.Error.WriteLine(error.ToString());
+                }
             }
         }
 
@@ -94,12 +99,12 @@ namespace TestPpkg
             using (PowerShell PowerShellInstance = PowerShell.Create())
             {
 
-                // ".\RS3\x.ppkg" splits into ".", "RS3", "x.ppkg", so index 2 is the bare package
-                // file name.
+                // ".\RS3\x.ppkg" splits into ".", "RS3", "x.ppkg", so the last part is the bare package
+                // file name ("" when no package was found).
                 string[] fileNames = fileName.Split(Path.DirectorySeparatorChar);
                 // Removal targets the copy in the system provisioning folder, not the package
                 // beside the tool.
-                string path = @"C:\ProgramData\microsoft\provisioning\" + fileNames[2];
+                string path = @"C:\ProgramData\microsoft\provisioning\" + fileNames[fileNames.Length - 1];
                 // Uninstall the ppkg
                 PowerShellInstance.AddCommand("Remove-ProvisioningPackage").AddParameter("Path", path);
                 // Invoke execute
@@ -112,6 +117,11 @@ namespace TestPpkg
                         Console.WriteLine(item.BaseObject.ToString());
                     }
 
+                }
+                // Non-terminating cmdlet errors land in the error stream, not the output.
+                foreach (var error in PowerShellInstance.Streams.Error)
+                {
+                    Console.Error.WriteLine(error.ToString());
                 }
             }
 

@@ -67,6 +67,14 @@ namespace TestPpkg.Tests
         }
 
         [Fact]
+        public void UninstallOnOtherReleaseRemovesNothing()
+        {
+            Run("1709");
+            Run("1607", "-u");
+            Assert.True(File.Exists(Path.Combine(store, "rs3.ppkg")));
+        }
+
+        [Fact]
         public void OtherReleaseInstallsNothing()
         {
             Run("1607");
