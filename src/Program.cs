@@ -41,14 +41,14 @@ namespace TestPpkg
         static string GetOS()
         {
             string ReleaseID = null;
-            string Path = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
+            string keyPath = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
             RegistryKey key = Registry.LocalMachine;
-            RegistryKey key2 = key.OpenSubKey(Path);
+            RegistryKey versionKey = key.OpenSubKey(keyPath);
 
-            if (key2 != null)
+            if (versionKey != null)
             {
                 // A missing key or value leaves ReleaseID null, which maps to "other".
-                ReleaseID = (string)key2.GetValue("ReleaseId");
+                ReleaseID = (string)versionKey.GetValue("ReleaseId");
             }
             if (ReleaseID == "1703") return "RS2";
             else if (ReleaseID == "1709") return "RS3";
